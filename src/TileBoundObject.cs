@@ -570,7 +570,7 @@ public abstract class TileBoundObject : VariableQualityObject, IDialogueRecipien
 		boundTransform.localEulerAngles = rotateVec;
 
 		if (shadowNormal != null) {
-			WorldSpindle_2 spindle = WorldSpindle_2.GetInstance();
+			WorldSpindle spindle = WorldSpindle.GetInstance();
 			Vector3 worldPosition;
 			spindle.GetAdjustedPosition(shadowNormal.position, out worldPosition);
 

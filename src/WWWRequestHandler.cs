@@ -244,6 +244,7 @@ public class WWWRequestHandler : MonoBehaviour {
 	{
 		for(int i = 0; i < requests.Count; i++)
 		{
+			requests[i].Update(Time.deltaTime);
 			if(requests[i].IsComplete())
 			{
 				WWWRequest r = requests[i];

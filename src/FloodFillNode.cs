@@ -1,0 +1,81 @@
+/*
+ * A node of a flood fill. Started on a tile, it paints that tile with its colour and spreads over
+ * the connected tiles that take the colour (uncoloured ground or ground of that colour, with no
+ * flood node yet), placing a node on each, never more than GameMap.MAX_FILL_RATE in one fill.
+ */
+using UnityEngine;
+using System.Collections.Generic;
+
+public class FloodFillNode : TileBoundObject {
+	const float sameColorThreshold = 0.1f;
+	static readonly CardinalDirection[] spreadDirections = {CardinalDirection.North, CardinalDirection.East, CardinalDirection.South, CardinalDirection.West};
+	
+	public Color floodColor;
+	
+	public bool CanSpreadTo(GameTile tile, Color color){
+		if(tile == null || tile.HasScenery(typeof(FloodFillNode)) || ColorUtilities.IsGreyscale(color)){
+			return false;
+		}
+		Color ground = gameMap.GetGameColorAt(tile.x, tile.y);
+		return ColorUtilities.IsGreyscale(ground) || ColorUtilities.ApproximatelyEqual(ground, color, sameColorThreshold);
+	}
+	
+	public void InitializeFloodFillNode(Color color){
+		floodColor = color;
+		GameMap map = gameMap;
+		int placed = 1;
+		Queue<FloodFillNode> open = new Queue<FloodFillNode>();
+		open.Enqueue(this);
+		while(open.Count > 0){
+			FloodFillNode node = open.Dequeue();
+			map.SetColorAt(color, node.game_x, node.game_y, 0, true);
+			foreach(CardinalDirection direction in spreadDirections){
+				Vector2 step = MapUtilities.DirectionToVector(direction);
+				int x = node.game_x + (int)step.x;
+				int y = node.game_y + (int)step.y;
+				if(placed >= map.MAX_FILL_RATE || !CanSpreadTo(map.GetTileAt(x, y), color)){
+					continue;
+				}
+				FloodFillNode next = map.AddSceneryAt(x, y, objectID) as FloodFillNode;
+				next.floodColor = color;
+				open.Enqueue(next);
+				placed++;
+			}
+		}
+	}
+	
+	public override void OnInitialize(){ }
+	
+	public override bool CanInteract(TileBoundObject tbo){
+		return false;
+	}
+	
+	public override void OnReceiveInteractWith(TileBoundObject sourceObject, Vector2 movementDirection){ }
+	
+	public override void OnPerformInteractionWith(TileBoundObject targetObject, Vector2 movementDirection){ }
+	
+	public override void OnSetPosition(Vector3 position, Vector3 normal){
+		boundTransform.position = position;
+		SetUpNormal(normal);
+	}
+	
+	public override void OnAddToWorld(){ }
+	
+	public override void ReplacedObject(TileBoundObject tbo){ }
+	
+	public override void OnReplaceWith(TileBoundObject tbo){ }
+	
+	public override void OnBindToTile(GameTile tile){ }
+	
+	public override void OnUnboundFromTile(GameTile tile){ }
+	
+	public override void OnRemoveFromWorld(){ }
+	
+	public override void OnUpdateObject(float deltaTime){ }
+	
+	public override void OnFromSaveString(string saveString){ }
+	
+	public override string OnToSaveString(){
+		return string.Empty;
+	}
+}

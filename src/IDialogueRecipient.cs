@@ -1,0 +1,6 @@
+/*
+ * Something that dialogue lines can be picked for, by its name.
+ */
+public interface IDialogueRecipient {
+	string GetRecipientName();
+}

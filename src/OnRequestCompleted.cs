@@ -1,0 +1,4 @@
+/*
+ * Called with the data (or the failure message) of a completed request.
+ */
+public delegate void OnRequestCompleted(string data);

@@ -1,0 +1,5 @@
+/*
+ * A small creature that the player may walk onto; the TinyThingManager updates it.
+ */
+public class TinyThing : PathingEntity {
+}
