@@ -16,6 +16,7 @@ public static class Scene {
 
 	public static void Build() {
 		GameObject templates = Inactive("Templates");
+		Bark = new Material { name = "Bark" };
 		new GameObject("Sun").AddComponent<Light>();
 
 		GameObject cameraObject = Inactive("Main Camera");
@@ -26,12 +27,18 @@ public static class Scene {
 		Animation shake = cameraObject.AddComponent<Animation>();
 		shake.clip = AddClip(shake, "Shake", 1f);
 		cameraObject.AddComponent<AudioSource>();
+		cameraObject.AddComponent<Pixelate>().newWidth = 128;
+		cameraObject.AddComponent<MakeCameraOblique>().vertObl = 0.1f;
 		ColorableEntity sky = Colorable(Child(cameraObject, "Sky"), 3);
 
 		GameObject ui = Inactive("UI");
 		CaS_UILayout layout = ui.AddComponent<CaS_UILayout>();
 		layout.initializationHub = Hub(ui, "Init");
 		layout.titleHub = Hub(ui, "Title");
+		FrameAnimation titleSheet = layout.titleHub.gameObject.AddComponent<FrameAnimation>();
+		titleSheet.targetMaterial = new Material { name = "Title Sheet" };
+		titleSheet.frameCount = 8;
+		titleSheet.offsetRate = new Vector2(0.25f, 0.5f);
 		layout.inputHelpHub = Hub(ui, "InputHelp");
 		layout.welcomeHub = Hub(ui, "Welcome");
 		layout.welcomeHub.takesInput = true;
@@ -54,7 +61,9 @@ public static class Scene {
 		transitions.timeToTransition = 2f;
 
 		GameObject controllerObject = Inactive("Controller");
-		controllerObject.AddComponent<PlatformOptimizer>();
+		controllerObject.AddComponent<PlatformOptimizer>().qualityMapping = new[] { new PlatformOptimizer.MaterialQualityMapping {
+			masterMaterial = Bark, lowQualityMaterial = new Material { name = "Bark Low" },
+			mediumQualityMaterial = new Material { name = "Bark Medium" }, highQualityMaterial = new Material { name = "Bark High" } } };
 		controllerObject.AddComponent<CaS_AudioManager>();
 		foreach (string sound in new[] { "Fire", "Note_Yellow", "Note_Red", "Note_Blue" }) {
 			Child(controllerObject, sound).AddComponent<AudioSource>();
@@ -69,7 +78,9 @@ public static class Scene {
 		SequentialInput lyre = controllerObject.AddComponent<SequentialInput>();
 		lyre.noteSounds = new[] { "Note_Yellow", "Note_Red", "Note_Blue" };
 		WeatherController weather = controllerObject.AddComponent<WeatherController>();
-		weather.weatherTypes = new WeatherController.WeatherEntry[0];
+		weather.weatherTypes = new[] { Weather(Color.grey, true, FogEffect(templates)), Weather(new Color(0.2f, 0.3f, 0.9f), false, RainEffect(templates)),
+			Weather(new Color(0.2f, 0.8f, 0.2f), false, HillsEffect(templates)) };
+		weather.equalityThreshold = 0.25f;
 
 		WorldMap world = controllerObject.AddComponent<WorldMap>();
 		world.worldWidth = 64;
@@ -106,11 +117,17 @@ public static class Scene {
 		}
 	}
 
+	static Material Bark;
+
 	static WorldDictionary.DictionaryEntry[] BuildTemplates(GameObject templates, SequentialInput lyre) {
 		PlayerObject player = Template<PlayerObject>(templates, "Player");
 		player.walkSpeed = 0.4f;
 		player.lyreInput = lyre;
 		player.saveable = false;
+		GameObject projectiles = Child(player.gameObject, "Projectiles");
+		projectiles.AddComponent<ParticleSystem>().playOnAwake = false;
+		projectiles.AddComponent<MeshRenderer>().sharedMaterial = new Material { color = new Color(0.9f, 0.8f, 0.1f) };
+		projectiles.AddComponent<ProjectileResponse>();
 
 		SceneryObject tree = Template<SceneryObject>(templates, "Tree");
 		Colorable(tree.gameObject, 4);
@@ -195,9 +212,46 @@ public static class Scene {
 		colorable.colorableComponents = new Renderer[parts];
 		for (int i = 0; i < parts; i++) {
 			colorable.colorableComponents[i] = Child(go, "Part " + i).AddComponent<MeshRenderer>();
-			colorable.colorableComponents[i].sharedMaterial = new Material();
+			colorable.colorableComponents[i].sharedMaterial = Bark;
 		}
 		return colorable;
+	}
+
+	static WeatherController.WeatherEntry Weather(Color color, bool greyScaleOnly, WeatherEffect prefab) {
+		return new WeatherController.WeatherEntry { color = color, greyScaleOnly = greyScaleOnly, weatherPrefab = prefab };
+	}
+
+	static WeatherEffect RainEffect(GameObject templates) {
+		ParticleWeather rain = Template<ParticleWeather>(templates, "Rain");
+		rain.fogEnabled = true;
+		rain.weatherParticle_highQuality = Rain(rain.gameObject, "Rain High", 60f);
+		rain.weatherParticle_lowQuality = Rain(rain.gameObject, "Rain Low", 20f);
+		return rain;
+	}
+
+	static WeatherEffect FogEffect(GameObject templates) {
+		FogWeather fog = Template<FogWeather>(templates, "Fog");
+		fog.material = new Material { name = "Fog" };
+		return fog;
+	}
+
+	static WeatherEffect HillsEffect(GameObject templates) {
+		ProceduralScenery hills = Template<ProceduralScenery>(templates, "Hills");
+		hills.sceneryCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+		hills.granularity = 4;
+		hills.maxHeight = 1f;
+		hills.curveDistribution = 0.1f;
+		hills.updateRate = 0.5f;
+		hills.maxRowOffset = 0.3f;
+		return hills;
+	}
+
+	static ParticleSystem Rain(GameObject effect, string name, float rate) {
+		ParticleSystem system = Child(effect, name).AddComponent<ParticleSystem>();
+		system.playOnAwake = false;
+		system.emissionRate = rate;
+		system.startLifetime = 0.3f;
+		return system;
 	}
 
 	static AnimationClip AddClip(Animation animation, string name, float length) {

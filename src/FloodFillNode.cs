@@ -1,23 +1,18 @@
 /*
  * A node of a flood fill. Started on a tile, it paints that tile with its colour and spreads over
- * the connected tiles that take the colour (uncoloured ground or ground of that colour, with no
- * flood node yet), placing a node on each, never more than GameMap.MAX_FILL_RATE in one fill.
+ * the connected tiles of the map that have no flood node yet, placing a node on each, never more
+ * than GameMap.MAX_FILL_RATE in one fill. Only a colour spreads, not grey.
  */
 using UnityEngine;
 using System.Collections.Generic;
 
 public class FloodFillNode : TileBoundObject {
-	const float sameColorThreshold = 0.1f;
 	static readonly CardinalDirection[] spreadDirections = {CardinalDirection.North, CardinalDirection.East, CardinalDirection.South, CardinalDirection.West};
 	
 	public Color floodColor;
 	
 	public bool CanSpreadTo(GameTile tile, Color color){
-		if(tile == null || tile.HasScenery(typeof(FloodFillNode)) || ColorUtilities.IsGreyscale(color)){
-			return false;
-		}
-		Color ground = gameMap.GetGameColorAt(tile.x, tile.y);
-		return ColorUtilities.IsGreyscale(ground) || ColorUtilities.ApproximatelyEqual(ground, color, sameColorThreshold);
+		return tile != null && !tile.HasScenery(typeof(FloodFillNode)) && !ColorUtilities.IsGreyscale(color);
 	}
 	
 	public void InitializeFloodFillNode(Color color){

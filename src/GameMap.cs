@@ -344,7 +344,7 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
                             newColor = ColorUtilities.VaryColor(Color.Lerp(initialColor, c, t), 0.05f, true);
                         }
                         node.color = newColor;
-                        if (!ColorUtilities.IsGreyscale(initialColor)) {
+                        if (!ColorUtilities.IsGreyscale(newColor)) {
                             nChanged++;
                             
                         }

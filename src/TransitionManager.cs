@@ -61,7 +61,7 @@ public class TransitionManager : MonoBehaviour {
 
         if(transitionColor == null)
         {
-            transitionColor = new Color[colors.Length];
+            transitionColor = (Color[])colors.Clone();
         }
 
         if (!isTransitioning)

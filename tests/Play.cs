@@ -29,6 +29,10 @@ static class Play {
 		return dataPath;
 	}
 
+	public static T Named<T>(string name) where T : Component {
+		return System.Array.Find(Object.FindObjectsOfType(typeof(T)) as T[], c => c.name == name);
+	}
+
 	public static GameController Controller { get { return GameController.GetInstance(); } }
 	public static GameMap Map { get { return GameMap.GetInstance(); } }
 	public static PlayerObject Player { get { return Map.GetPlayer(); } }
