@@ -853,7 +853,7 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
                     if (gt.HasBoundObject()) {
                         gt.SetObjectPosition(targetTile.position, targetTile.normal);
                         TileBoundObject obj = gt.GetBoundObject();
-                        SetBoundObjectAt(gt.x, gt.y, null, false);
+                        gt.UnbindObject();
                         SetBoundObjectAt(targetTile.x, targetTile.y, obj, false);
                     }
 

@@ -51,7 +51,10 @@ public class PickupObject : TileBoundObject {
 	
 	public override void OnAddToWorld(){ }
 	
-	public override void ReplacedObject(TileBoundObject tbo){ }
+	// Takes the replaced object's place on its tile.
+	public override void ReplacedObject(TileBoundObject tbo){
+		gameMap.SetBoundObjectAt(tbo.game_x, tbo.game_y, this);
+	}
 	
 	public override void OnReplaceWith(TileBoundObject tbo){ }
 	
