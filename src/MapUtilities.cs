@@ -138,7 +138,7 @@ public class MapUtilities  {
 		{
 			return CardinalDirection.NorthEast;
 		}
-		else if(angle >= 157.5f || angle < -157.5f)
+		else if(angle >= 157.5f || angle <= -157.5f)
 		{
 			return CardinalDirection.West;
 		}
@@ -186,7 +186,7 @@ public class MapUtilities  {
 		}
 		else if(number < 0)
 		{
-			result = maximum + (number % maximum);
+			result = (maximum + (number % maximum)) % maximum;
 		}
 		return result;
 	}
