@@ -6,7 +6,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class FloodFillNode : TileBoundObject {
+public class FloodFillNode : SceneryObject {
 	static readonly CardinalDirection[] spreadDirections = {CardinalDirection.North, CardinalDirection.East, CardinalDirection.South, CardinalDirection.West};
 	
 	public Color floodColor;
@@ -37,40 +37,5 @@ public class FloodFillNode : TileBoundObject {
 				placed++;
 			}
 		}
-	}
-	
-	public override void OnInitialize(){ }
-	
-	public override bool CanInteract(TileBoundObject tbo){
-		return false;
-	}
-	
-	public override void OnReceiveInteractWith(TileBoundObject sourceObject, Vector2 movementDirection){ }
-	
-	public override void OnPerformInteractionWith(TileBoundObject targetObject, Vector2 movementDirection){ }
-	
-	public override void OnSetPosition(Vector3 position, Vector3 normal){
-		boundTransform.position = position;
-		SetUpNormal(normal);
-	}
-	
-	public override void OnAddToWorld(){ }
-	
-	public override void ReplacedObject(TileBoundObject tbo){ }
-	
-	public override void OnReplaceWith(TileBoundObject tbo){ }
-	
-	public override void OnBindToTile(GameTile tile){ }
-	
-	public override void OnUnboundFromTile(GameTile tile){ }
-	
-	public override void OnRemoveFromWorld(){ }
-	
-	public override void OnUpdateObject(float deltaTime){ }
-	
-	public override void OnFromSaveString(string saveString){ }
-	
-	public override string OnToSaveString(){
-		return string.Empty;
 	}
 }

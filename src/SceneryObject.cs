@@ -1,6 +1,6 @@
 /*
- * Trees, rocks and the like: they stand on their tile, block the way and take colour from the
- * ground painted around them.
+ * Scenery. Trees, rocks and the like stand on their tile, block the way and take colour from the
+ * ground painted around them; plants and markers are placed among a tile's scenery.
  */
 using UnityEngine;
 

@@ -15,6 +15,10 @@ public class FlowTests {
 		Assert.Equal(GameController.GamePhase.Game, Play.Controller.currentGamePhase);
 		Play.Type("RightArrow", "wait 1");
 		Assert.Equal(1, Play.Map.world_x);
+		GameMap map = Play.Map;
+		map.SetBoundObjectAt(map.centre_x, map.centre_y + 1, WorldDictionary.GetInstance().GetObjectForID(Scene.RockID));
+		Play.Type("UpArrow", "wait 1");
+		Assert.Equal(0, map.world_y);
 
 		Play.Start(data);
 		Play.Type("wait 4", "Space");

@@ -130,6 +130,19 @@ public class WorldTests {
 		map.WorldToMapCoordinates(worldX, worldY, out x, out y2);
 		Assert.Equal(0, x);
 		Assert.True(map.GetTileAt(x, y2).HasBoundObject());
+
+		int objects = WorldObjects();
+		Play.Type("RightArrow 6", "wait 1");
+		Assert.True(map.world_x > 10);
+		Assert.Equal(objects, WorldObjects());
+	}
+
+	static int WorldObjects() {
+		int count = 0;
+		for (int x = 0; x < 64; x++)
+			for (int y = 0; y < 64; y++)
+				if (WorldMap.GetInstance().GetNodeAt(x, y).boundObjectIndex > Scene.PlayerID) count++;
+		return count;
 	}
 
 	[Fact]
@@ -158,6 +171,11 @@ public class WorldTests {
 		Assert.Null(map.GetRandomGameTile(typeof(Critter)));
 		TileBoundObject second = map.SpawnPickupObject(Scene.RedPickupID, free.x, free.y);
 		Assert.NotSame(free, second.GetParentTile());
+		GameTile reserved = second.GetParentTile();
+		reserved.UnbindObject();
+		reserved.reserved = true;
+		Assert.True(reserved.IsOccupied());
+		Assert.False(map.CanMoveTo(reserved.x, reserved.y, Play.Player));
 
 		map.SpawnCritterAt(free.x, free.y);
 		GameTile critter = map.GetRandomGameTile(typeof(Critter));
