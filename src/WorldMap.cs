@@ -70,12 +70,16 @@ public class WorldMap : MonoBehaviour {
 		}
 	}
 	
+	int Index(int x, int y){
+		return MapUtilities.WrapNumber(y, worldHeight) * worldWidth + MapUtilities.WrapNumber(x, worldWidth);
+	}
+	
 	public WorldNode GetNodeAt(int x, int y){
-		return nodes[MapUtilities.WrapNumber(y, worldHeight) * worldWidth + MapUtilities.WrapNumber(x, worldWidth)];
+		return nodes[Index(x, y)];
 	}
 	
 	public void SetNodeAt(int x, int y, WorldNode node, bool save){
-		nodes[MapUtilities.WrapNumber(y, worldHeight) * worldWidth + MapUtilities.WrapNumber(x, worldWidth)] = node;
+		nodes[Index(x, y)] = node;
 		saveRequested |= save;
 	}
 	
@@ -107,7 +111,7 @@ public class WorldMap : MonoBehaviour {
 				}else if(roll < sceneryChance + critterChance){
 					node.canSpawnCritter = true;
 				}
-				nodes[y * worldWidth + x] = node;
+				nodes[Index(x, y)] = node;
 			}
 		}
 		// The player starts at (0, 0).
@@ -146,7 +150,7 @@ public class WorldMap : MonoBehaviour {
 		nodes = new WorldNode[worldWidth * worldHeight];
 		for(int y = 0; y < worldHeight; y++){
 			for(int x = 0; x < worldWidth; x++){
-				nodes[y * worldWidth + x] = new WorldNode(x, y, texture.GetPixel(x, y));
+				nodes[Index(x, y)] = new WorldNode(x, y, texture.GetPixel(x, y));
 			}
 		}
 		foreach(string entry in PreviewLabs.PlayerPrefs.GetString(objectKey).Split(';', StringSplitOptions.RemoveEmptyEntries)){
