@@ -78,7 +78,7 @@ public static class Scene {
 		SequentialInput lyre = controllerObject.AddComponent<SequentialInput>();
 		lyre.noteSounds = new[] { "Note_Yellow", "Note_Red", "Note_Blue" };
 		WeatherController weather = controllerObject.AddComponent<WeatherController>();
-		weather.weatherTypes = new[] { Weather(Color.grey, true, FogEffect(templates)), Weather(new Color(0.2f, 0.3f, 0.9f), false, RainEffect(templates)),
+		weather.weatherTypes = new[] { Weather(Color.grey, true, FogEffect(templates)), Weather(RainBlue, false, RainEffect(templates)),
 			Weather(new Color(0.2f, 0.8f, 0.2f), false, HillsEffect(templates)) };
 		weather.equalityThreshold = 0.25f;
 
@@ -118,6 +118,7 @@ public static class Scene {
 	}
 
 	static Material Bark;
+	public static readonly Color RainBlue = new Color(0.2f, 0.3f, 0.9f);
 
 	static WorldDictionary.DictionaryEntry[] BuildTemplates(GameObject templates, SequentialInput lyre) {
 		PlayerObject player = Template<PlayerObject>(templates, "Player");
@@ -125,8 +126,13 @@ public static class Scene {
 		player.lyreInput = lyre;
 		player.saveable = false;
 		GameObject projectiles = Child(player.gameObject, "Projectiles");
-		projectiles.AddComponent<ParticleSystem>().playOnAwake = false;
-		projectiles.AddComponent<MeshRenderer>().sharedMaterial = new Material { color = new Color(0.9f, 0.8f, 0.1f) };
+		projectiles.transform.localPosition = new Vector3(0f, 1f, 0f);
+		projectiles.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+		ParticleSystem shots = projectiles.AddComponent<ParticleSystem>();
+		shots.emissionRate = 10f;
+		shots.startLifetime = 1f;
+		shots.collisionEnabled = true;
+		projectiles.AddComponent<MeshRenderer>().sharedMaterial = new Material { color = RainBlue };
 		projectiles.AddComponent<ProjectileResponse>();
 
 		SceneryObject tree = Template<SceneryObject>(templates, "Tree");
@@ -177,16 +183,17 @@ public static class Scene {
 	}
 
 	// One line of what a player would see: the phase, the world position, the ground colour under
-	// the player, the player's colours, the visible hubs and the active weather.
+	// the player, the player's colours, whether a note sequence is playing, the visible hubs and the
+	// active weather.
 	public static string Status() {
 		GameMap map = GameMap.GetInstance();
 		Color ground = map.GetWorldColorAt(map.world_x, map.world_y);
 		string hubs = string.Join(",", (UnityEngine.Object.FindObjectsOfType(typeof(UIElement)) as UIElement[]).Where(h => h.IsVisible()).Select(h => h.name));
 		WeatherController weather = UnityEngine.Object.FindObjectOfType(typeof(WeatherController)) as WeatherController;
-		return string.Format(CultureInfo.InvariantCulture, "phase={0} world=({1},{2}) ground=({3:0.00},{4:0.00},{5:0.00}) fire={6} red={7} yellow={8} blue={9} hubs=[{10}] weather=[{11}]",
+		return string.Format(CultureInfo.InvariantCulture, "phase={0} world=({1},{2}) ground=({3:0.00},{4:0.00},{5:0.00}) fire={6} red={7} yellow={8} blue={9} notes={12} hubs=[{10}] weather=[{11}]",
 			GameController.GetInstance().currentGamePhase, map.world_x, map.world_y, ground.r, ground.g, ground.b,
 			Flag(map.hasFire), Flag(map.hasRed), Flag(map.hasYellow), Flag(map.hasBlue), hubs,
-			string.Join(",", weather.activeEffects.Select(e => e.GetWeatherName())));
+			string.Join(",", weather.activeEffects.Select(e => e.GetWeatherName())), Flag(SequentialInput.instance.IsInProgress()));
 	}
 
 	static int Flag(bool b) { return MapUtilities.BoolToInt(b); }

@@ -123,7 +123,7 @@ public class FlowTests {
 		Play.Type("wait 0.1");
 		GroundLight light = Play.Map.GetRandomGameTile(typeof(SceneryObject)).GetBoundObject().groundLight;
 		Assert.True(light.lightSource.enabled);
-		Assert.Equal("Grey_Evening", ((CaS_AudioManager)AudioManager.GetInstance()).currentAmbience);
-		Assert.True(Play.Named<AudioSource>("Grey_Evening").isPlaying);
+		Assert.Equal("Color_Evening", ((CaS_AudioManager)AudioManager.GetInstance()).currentAmbience);
+		Assert.True(Play.Named<AudioSource>("Color_Evening").isPlaying);
 	}
 }

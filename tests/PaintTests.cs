@@ -1,4 +1,5 @@
 // Jobs 5-8: painting the ground, picking up, fire and colour notes, as the scene joins them.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,27 +34,39 @@ public class PaintTests {
 		Assert.Equal(before, map.GetWorldColorAt(0, 1));
 	}
 
+	// The README's typed sequence: the projectiles paint the ground under the player and the rain
+	// follows it; walking over the fire and red points digs their pickups up beside the player.
 	[Fact]
-	public void WalkingOntoAPickupGivesItsColourPlaysItsEffectAndSaves() {
+	public void PlayPaintsTheGroundDigsUpPickupsAndSpreadsFireAndNotes() {
 		Play.StartGame();
 		GameMap map = Play.Map;
-		map.SetColorAt(red, map.centre_x + 2, map.centre_y, 1, true);
-		Play.Type("RightArrow", "wait 1", "RightArrow");
+		Assert.Equal(Scene.RainBlue, map.GetWorldColorAt(0, 0));
+		Play.Type("RightArrow", "wait 1", "LeftArrow", "wait 1");
+		Assert.Equal("Rain", Object.FindObjectOfType<WeatherController>().activeEffects.Single().GetWeatherName());
 
+		Play.Type("RightArrow", "wait 1", "RightArrow", "wait 1");
+		Assert.False(WorldMap.GetInstance().GetNodeAt(2, 0).HasBuriedObject());
+		Assert.Equal(PickupType.Fire, ((PickupObject)map.GetTileAt(map.centre_x - 1, map.centre_y - 1).GetBoundObject()).pickupType);
+		Play.Type("LeftArrow", "wait 1", "DownArrow");
 		Assert.True(Play.Player.HasFire());
 		Assert.NotNull(Object.FindObjectOfType(typeof(AnimateAndDestroy)));
 		Assert.EndsWith(",1,0,0,0", StorageMap.GetEntryFor(map));
 		Play.Type("wait 2");
-		Assert.Equal(2, map.world_x);
 		Assert.Null(Object.FindObjectOfType(typeof(AnimateAndDestroy)));
-		Assert.False(map.GetNodeForGameCoord(map.centre_x, map.centre_y).HasBuriedObject());
+
+		Assert.True(ColorUtilities.IsGreyscale(map.GetGameColorAt(map.centre_x + 1, map.centre_y)));
+		Play.Type("F", "wait 2");
+		Assert.False(ColorUtilities.IsGreyscale(map.GetGameColorAt(map.centre_x + 1, map.centre_y)));
+
+		Play.Type("UpArrow", "wait 1", "UpArrow", "wait 1", "UpArrow", "wait 1", "UpArrow", "wait 1", "UpArrow", "wait 1", "LeftArrow", "wait 1", "C");
+		Assert.True(Play.Player.HasRed());
+		Assert.True(Play.Player.lyreInput.IsInProgress());
 	}
 
 	[Fact]
 	public void FireSpreadsTheGroundColourOverTheMapUpToTheFillRate() {
 		Play.StartGame();
 		GameMap map = Play.Map;
-		map.SetColorAt(red, map.centre_x, map.centre_y, 0, true);
 		map.hasFire = true;
 		map.MAX_FILL_RATE = 30;
 		Play.Type("F");
@@ -79,7 +92,6 @@ public class PaintTests {
 		Assert.False(Play.Player.lyreInput.IsInProgress());
 
 		map.hasBlue = map.hasFire = true;
-		map.SetColorAt(red, map.centre_x, map.centre_y, 0, true);
 		Play.Type("Z");
 		Assert.True(Play.Player.lyreInput.IsInProgress());
 		Assert.True(blue.isPlaying);

@@ -16,18 +16,18 @@ public class WeatherTests {
 	public void WeatherBeginsAndEndsWithTheGroundColour() {
 		Play.StartGame();
 		GameMap map = Play.Map;
+		Play.Type("RightArrow", "wait 1");
 		Assert.Equal(new[] { "Fog" }, Active());
-		map.SetColorAt(rainBlue, map.centre_x + 1, map.centre_y, 0, true);
-		Play.Type("RightArrow", "wait 0.5");
+		Play.Type("LeftArrow", "wait 0.5");
 		Assert.Equal(new[] { "Rain" }, Active());
 		Assert.True(RenderSettings.fog);
 
 		Weather.ProcessColor(map.GetWorldColorAt(map.world_x, map.world_y), map.GetMeshObject().transform);
 		Assert.Single(Active());
-		Play.Type("LeftArrow", "wait 0.5");
+		Play.Type("UpArrow", "wait 0.5");
 		Assert.False(RenderSettings.fog);
 		Assert.Contains("Fog", Active());
-		Play.Type("LeftArrow", "wait 0.5");
+		Play.Type("UpArrow", "wait 0.5");
 		Assert.Equal(new[] { "Fog" }, Active());
 	}
 
@@ -35,8 +35,7 @@ public class WeatherTests {
 	public void RainPlaysTheQualitySystemAndDriftsAgainstTheWalk() {
 		Play.StartGame();
 		GameMap map = Play.Map;
-		map.SetColorAt(rainBlue, map.centre_x, map.centre_y, 2, true);
-		Play.Type("RightArrow", "wait 0.5");
+		Play.Type("RightArrow", "wait 1", "LeftArrow", "wait 0.5");
 		ParticleWeather rain = Effect<ParticleWeather>();
 		Assert.True(rain.weatherParticle_highQuality.isPlaying);
 		Assert.False(rain.weatherParticle_lowQuality.isPlaying);
@@ -133,17 +132,6 @@ public class WeatherTests {
 		Assert.Equal(new Vector2(0.25f, 0.75f), sheet.targetMaterial.mainTextureOffset);
 		Play.Type("wait 0.3");
 		Assert.Equal(Vector2.zero, sheet.targetMaterial.mainTextureScale);
-	}
-
-	[Fact]
-	public void AProjectileHittingTheMapPaintsTheTileItHits() {
-		Play.StartGame();
-		GameMap map = Play.Map;
-		ParticleSystem projectiles = Play.Player.GetComponentInChildren<ProjectileResponse>().particleSystem;
-		GameTile tile = map.GetTileAt(3, 4);
-		EngineHost.ParticleCollision(projectiles, map.GetMeshObject(), tile.position);
-		Assert.Equal(new Color(0.9f, 0.8f, 0.1f), map.GetGameColorAt(3, 4));
-		Assert.True(ColorUtilities.IsGreyscale(map.GetGameColorAt(4, 4)));
 	}
 }
 

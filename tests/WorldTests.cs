@@ -134,7 +134,7 @@ public class WorldTests {
 		int objects = WorldObjects();
 		Play.Type("RightArrow 6", "wait 1");
 		Assert.True(map.world_x > 10);
-		Assert.Equal(objects, WorldObjects());
+		Assert.Equal(objects + 1, WorldObjects()); // and the fire pickup, dug up at (2, 0) on the way
 	}
 
 	static int WorldObjects() {
