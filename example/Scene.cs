@@ -73,6 +73,7 @@ public static class Scene {
 			Child(controllerObject, "Color_" + time).AddComponent<AudioSource>();
 		}
 		controllerObject.AddComponent<TimeSystem>();
+		controllerObject.AddComponent<WorldSpindle>().radius = 20f;
 		DialogueManager dialogue = controllerObject.AddComponent<DialogueManager>();
 		dialogue.lines = new[] { Line("Tree", "Old Oak"), Line("Tree", "Tall Pine"), Line("Tree", "Weeping Willow") };
 		SequentialInput lyre = controllerObject.AddComponent<SequentialInput>();
@@ -125,6 +126,7 @@ public static class Scene {
 		player.walkSpeed = 0.4f;
 		player.lyreInput = lyre;
 		player.saveable = false;
+		player._shadowNormal = Child(player.gameObject, "Shadow Normal").transform;
 		GameObject projectiles = Child(player.gameObject, "Projectiles");
 		projectiles.transform.localPosition = new Vector3(0f, 1f, 0f);
 		projectiles.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);

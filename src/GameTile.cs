@@ -159,10 +159,11 @@ public class GameTile {
 		}
 	}
 	
-	// The map starts to scroll: the transit starts from where the tile stands now.
+	// The map starts to scroll: the transit starts from where the tile stands now, which is where it
+	// rests (the world spindle may have moved it there since it was made).
 	public void BeginTransit(int x, int y){
-		transitoryPosition = position;
-		transitoryNormal = normal;
+		fixedPosition = transitoryPosition = position;
+		fixedNormal = transitoryNormal = normal;
 	}
 	
 	public void UpdateTransit(){

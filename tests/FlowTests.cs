@@ -16,9 +16,14 @@ public class FlowTests {
 		Play.Type("RightArrow", "wait 1");
 		Assert.Equal(1, Play.Map.world_x);
 		GameMap map = Play.Map;
+		GameTile centre = map.GetTileAt(map.centre_x, map.centre_y), top = map.GetTileAt(map.centre_x, map.mapHeight - 1);
+		Assert.True(top.position.y < centre.position.y - 0.5f);
+		Assert.True(top.normal.z > 0.2f);
+		Assert.Equal(90f, Play.Player.shadowNormal.eulerAngles.y, 3);
 		map.SetBoundObjectAt(map.centre_x, map.centre_y + 1, WorldDictionary.GetInstance().GetObjectForID(Scene.RockID));
 		Play.Type("UpArrow", "wait 1");
 		Assert.Equal(0, map.world_y);
+		Assert.Equal(0f, Play.Player.shadowNormal.eulerAngles.y, 3);
 
 		Play.Start(data);
 		Play.Type("wait 4", "Space");
