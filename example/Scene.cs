@@ -74,6 +74,7 @@ public static class Scene {
 		}
 		controllerObject.AddComponent<TimeSystem>();
 		controllerObject.AddComponent<WorldSpindle>().radius = 20f;
+		controllerObject.AddComponent<WWWRequestHandler>().requestURL = "http://127.0.0.1:8080/";
 		DialogueManager dialogue = controllerObject.AddComponent<DialogueManager>();
 		dialogue.lines = new[] { Line("Tree", "Old Oak"), Line("Tree", "Tall Pine"), Line("Tree", "Weeping Willow") };
 		SequentialInput lyre = controllerObject.AddComponent<SequentialInput>();

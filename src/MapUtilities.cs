@@ -75,7 +75,7 @@ public class MapUtilities  {
 			float distance = b.x - a.x;
 			if(distance > halfHorizontal)
 			{
-				b.x = -(WorldMap.GetInstance().worldWidth - distance);
+				b.x = b.x - WorldMap.GetInstance().worldWidth;
 			}
 		}
 		else if(a.x > b.x)
@@ -83,7 +83,7 @@ public class MapUtilities  {
 			float distance = a.x - b.x;
 			if(distance > halfHorizontal)
 			{
-				a.x = -(WorldMap.GetInstance().worldWidth - distance);
+				a.x = a.x - WorldMap.GetInstance().worldWidth;
 			}
 		}
 		
@@ -92,7 +92,7 @@ public class MapUtilities  {
 			float distance = b.y - a.y;
 			if(distance > halfVertical)
 			{
-				b.y = -(WorldMap.GetInstance().worldHeight - distance);
+				b.y = b.y - WorldMap.GetInstance().worldHeight;
 			}
 		}
 		else if(a.y > b.y)
@@ -100,7 +100,7 @@ public class MapUtilities  {
 			float distance = a.y - b.y;
 			if(distance > halfVertical)
 			{
-				a.y = -(WorldMap.GetInstance().worldHeight - distance);
+				a.y = a.y - WorldMap.GetInstance().worldHeight;
 			}
 		}
 		

@@ -1,4 +1,4 @@
-// Job 24: player data online, WWWRequestHandler against the save server stand-in on a free port.
+// Job 24: player data online, the scene's WWWRequestHandler against the save server stand-in on a free port.
 using System;
 using System.IO;
 using System.Net;
@@ -20,7 +20,7 @@ public class OnlineTests {
 
 	static WWWRequestHandler Handler(int port) {
 		Play.Start();
-		WWWRequestHandler handler = new GameObject("Online").AddComponent<WWWRequestHandler>();
+		WWWRequestHandler handler = WWWRequestHandler.GetInstance();
 		handler.requestURL = "http://127.0.0.1:" + port + "/";
 		return handler;
 	}

@@ -37,6 +37,11 @@ public class UtilityTests {
 		Assert.Equal(CardinalDirection.East, MapUtilities.DirectionBetweenPoints(new Vector2(9, 5), new Vector2(1, 5)));
 		Assert.Equal(CardinalDirection.South, MapUtilities.DirectionBetweenPoints(new Vector2(5, 1), new Vector2(5, 9)));
 		Assert.Equal(CardinalDirection.East, MapUtilities.DirectionBetweenPoints(new Vector2(3, 3), new Vector2(3, 3)));
+		World(64, 32);
+		Assert.Equal(CardinalDirection.NorthWest, MapUtilities.DirectionBetweenPoints(new Vector2(19, 10), new Vector2(63, 22)));
+		Assert.Equal(CardinalDirection.NorthWest, MapUtilities.DirectionBetweenPoints(new Vector2(40, 10), new Vector2(20, 22)));
+		Assert.Equal(CardinalDirection.NorthEast, MapUtilities.DirectionBetweenPoints(new Vector2(60, 10), new Vector2(20, 22)));
+		Assert.Equal(CardinalDirection.SouthEast, MapUtilities.DirectionBetweenPoints(new Vector2(10, 12), new Vector2(18, 30)));
 		float edge = -(float)Math.Tan(Math.PI / 8);
 		Assert.Equal(-157.5f, MapUtilities.AngleBetween(Vector2.zero, new Vector2(-1f, edge)));
 		Assert.Equal(CardinalDirection.West, MapUtilities.DirectionBetweenPoints(Vector2.zero, new Vector2(-1f, edge)));
