@@ -4,8 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class WeatherTests {
-	static readonly Color rainBlue = new Color(0.2f, 0.3f, 0.9f);
-
 	static WeatherController Weather { get { return Object.FindObjectOfType<WeatherController>(); } }
 
 	static string[] Active() { return Weather.activeEffects.Select(e => e.GetWeatherName()).ToArray(); }
@@ -62,7 +60,7 @@ public class WeatherTests {
 		Play.Type("wait 1");
 		Assert.Equal(offset + 0.25f, fog.material.mainTextureOffset.x, 2);
 
-		Weather.ProcessColor(rainBlue, Play.Map.GetMeshObject().transform);
+		Weather.ProcessColor(Scene.RainBlue, Play.Map.GetMeshObject().transform);
 		Play.Type("wait 0.1");
 		Weather.ProcessColor(Color.grey, Play.Map.GetMeshObject().transform);
 		Assert.Same(noise, Effect<FogWeather>().material.mainTexture);
