@@ -1,4 +1,4 @@
-// Jobs 17-23: weather that follows the ground, quality levels, camera effects and projectile paint.
+// Jobs 17-22: weather that follows the ground, quality levels and camera effects (projectile paint, job 23, is played in PaintTests).
 using System.Linq;
 using UnityEngine;
 using Xunit;
