@@ -1,4 +1,4 @@
-// Jobs 5-8: painting the ground, picking up, fire and colour notes, as the scene joins them.
+// Jobs 5-8 and 23: painting the ground (by the projectiles in play), picking up, fire and colour notes, as the scene joins them.
 using System.Linq;
 using UnityEngine;
 using Xunit;
