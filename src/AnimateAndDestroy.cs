@@ -32,7 +32,7 @@ public class AnimateAndDestroy : PickupEffect {
 	// Update is called once per frame
 	void Update () {
 		pTransform.position = tile.position;
-		if (!animationTarget.animation.isPlaying) {
+		if (animationTarget == null || !animationTarget.animation.isPlaying) {
 			Complete();
 		}
 	}

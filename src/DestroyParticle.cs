@@ -27,7 +27,7 @@ public class DestroyParticle : PickupEffect {
 	
 	// Update is called once per frame
 	void Update () {
-		if (!particle.IsAlive()) {
+		if (particle == null || !particle.IsAlive()) {
 			Complete();
 		}
 	}

@@ -33,13 +33,13 @@ public class FrameAnimation : MonoBehaviour
 			targetMaterial.mainTextureScale = offsetRate;
 			while(frameIndex < frameCount)
 			{
-				// Cells run left to right, then row by row downwards. With 4 per row and
-				// offsetRate (0.25, 0.25), frame 5 is column 1, row 1, so its offset is (0.25,
-				// 0.75).
+				// Cells run left to right, then row by row downwards from the top row, whose
+				// offset is 1 minus one cell. With 4 per row and offsetRate (0.25, 0.25), frame 5
+				// is column 1, row 1, so its offset is (0.25, 0.5).
 				int x = (frameIndex % indicesInARow);
 				int y = (frameIndex / indicesInARow);
 				float xo = x * offsetRate.x;
-				float yo = 1-(y * offsetRate.y);
+				float yo = 1-((y + 1) * offsetRate.y);
 				targetMaterial.mainTextureOffset = new Vector2(xo, yo);
 				yield return new WaitForSeconds(frameTime);
 				frameIndex++;

@@ -228,7 +228,7 @@ public class GameController : MonoBehaviour {
 				break;
 			case GamePhase.Restarting:
 				_playerID = "";
-				SetState(GamePhase.Title);
+				BeginState(GamePhase.Title);
 				break;
 		}
 	}

@@ -1090,7 +1090,7 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
     /// <param name="y">The y coordinate.</param>
     public bool IsTileOccupied(int x, int y) {
         GameTile gt = GetTileAt(x, y);
-        if (gt != null && gt.IsOccupied()) {
+        if (gt == null || gt.IsOccupied()) {
             return true;
         }
         return false;
@@ -1237,11 +1237,11 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
         //**** END MODIFICATION
 
         map = new IndexedMultiArray<GameTile>(mapWidth, mapHeight);
-        float map_x_offset = diff_x * 0.5f * tileSize;
+        float map_x_offset = diff_x * 0.5f;
 
         //**** MODIFICATION
         //• World height is redundant to WorldDimensions, but currently world height is falling out of sync because of diff_2 overscan
-        float map_z_offset = diff_z * 0.5f * tileSize;
+        float map_z_offset = diff_z * 0.5f;
         //**** END MODIFICATION
 
         //**** MODIFICATION
@@ -1688,6 +1688,8 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
             material.SetTextureScale("_BumpMap", new Vector2(groundTexture.width, groundTexture.height));
             material.SetTextureOffset("_BumpMap", currentOffset);
         }
+        material.mainTexture = groundTexture;
+        meshRenderer.material = material;
     }
     #endregion
 }

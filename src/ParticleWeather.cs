@@ -48,8 +48,9 @@ public class ParticleWeather : WeatherEffect
 
         if (!GameMap.GetInstance().GetPlayer().isMoving) move = Vector2.zero;
 
-        // Velocities are rewritten only when the movement vector changes, not every frame.
-        if (move == movement) return;
+        // While particles are alive, velocities are rewritten only when the movement vector
+        // changes, not every frame.
+        if (move == movement && weatherParticle.IsAlive()) return;
 
         movement = move;
 
@@ -68,8 +69,8 @@ public class ParticleWeather : WeatherEffect
 
         weatherParticle.SetParticles(particles, particles.Length);
 
-        // This check sits after the early return, so it runs only on frames where the movement
-        // vector changed.
+        // Reached on every frame once no particle is alive, so an ended effect completes even
+        // while the player stands still.
         if (!weatherParticle.IsAlive()){
             Complete();
         }

@@ -209,10 +209,10 @@ public class ProceduralScenery : WeatherEffect {
         {
             int index = (int)topIndices[i].z;
 
-            // The curve input is the walk offset minus the vertex's stored position and row
-            // offset, plus time scaled by updateRate, so the scenery both slides with walking and
-            // animates on its own.
-            float height = GetHeightAt((int)topIndices[i].x, offset - (topIndices[i].y+topIndices[i].w) , minHeight, maxHeight, Time.time);
+            // The curve input is the walk offset plus the vertex's stored position and row
+            // offset, as when the mesh was built, plus time scaled by updateRate, so the scenery
+            // both slides with walking and animates on its own.
+            float height = GetHeightAt((int)topIndices[i].x, offset + (topIndices[i].y+topIndices[i].w) , minHeight, maxHeight, Time.time);
             newVertices[index].y = height;
         }
 

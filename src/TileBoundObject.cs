@@ -523,7 +523,7 @@ public abstract class TileBoundObject : VariableQualityObject, IDialogueRecipien
 					if (wbceComponentLength != objectColor.Length) {
 						// WBCE has diff component count, so if it isn't one, use base color then inner color.
 						Color[] modifiedColors = new Color[wbceComponentLength];
-						System.Array.Copy(objectColor, 0, modifiedColors, 0, objectColor.Length);
+						System.Array.Copy(objectColor, 0, modifiedColors, 0, Mathf.Min(objectColor.Length, wbceComponentLength));
 						for (int i = objectColor.Length; i < wbceComponentLength - 1; i++) {
 							modifiedColors[i] = objectColor[0];
 						}
@@ -941,6 +941,7 @@ public abstract class TileBoundObject : VariableQualityObject, IDialogueRecipien
 			}
 		}
 
+		sb.Append(TileBoundObject.SAVE_ENTRY_DELIM);
 		sb.Append(OnToSaveString());
 
 		return sb.ToString();

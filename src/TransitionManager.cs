@@ -48,7 +48,7 @@ public class TransitionManager : MonoBehaviour {
     public void TransitionColorsTo(Color[] colors)
     {
         ResetTimer();
-        targetColor = colors;
+        targetColor = (Color[])colors.Clone();
 
         // Starting from the palette currently on screen keeps a mid-fade retarget from jumping.
         if (transitionColor != null)

@@ -1,6 +1,6 @@
 /*
  * Base for weather effects driven by the controller: subclasses call Complete when they finish,
- * and Destroy runs the OnDestroy hook before removing the game object.
+ * and Destroy removes the game object, whose removal calls the OnDestroy hook.
  */
 using UnityEngine;
 
@@ -30,7 +30,6 @@ public abstract class WeatherEffect : VariableQualityObject {
 
     public void Destroy()
     {
-        OnDestroy();
         Destroy(gameObject);
     }
 

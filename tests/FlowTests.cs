@@ -63,6 +63,10 @@ public class FlowTests {
 		Assert.Equal(GameController.GamePhase.Initializing, Play.Controller.currentGamePhase);
 		Assert.Equal(0, Play.Map.world_x);
 		Assert.True(Play.Map.IsNewMap());
+
+		Play.Controller.SetState(GameController.GamePhase.Restarting);
+		Play.Controller.SetState(GameController.GamePhase.Title);
+		Assert.Equal(GameController.GamePhase.Title, Play.Controller.currentGamePhase);
 	}
 
 	[Fact]
@@ -113,11 +117,17 @@ public class FlowTests {
 		game.SetSkyColors(new[] { Color.red, Color.red, Color.red });
 		Play.Type("wait 0.1");
 		Assert.Equal(Color.red, sky.material.color);
-		game.SetSkyColors(new[] { Color.blue, Color.blue, Color.blue });
+		Color[] blue = { Color.blue, Color.blue, Color.blue };
+		game.SetSkyColors(blue);
 		Play.Type("wait 1");
 		Assert.True(sky.material.color.r > 0.2f && sky.material.color.b > 0.2f);
 		Play.Type("wait 1.5");
 		Assert.Equal(Color.blue, sky.material.color);
+		// A fade that is turned mid-way leaves the caller's earlier palette as it was.
+		game.SetSkyColors(new[] { Color.green, Color.green, Color.green });
+		Play.Type("wait 1");
+		game.SetSkyColors(new[] { Color.red, Color.red, Color.red });
+		Assert.Equal(Color.blue, blue[0]);
 	}
 
 	[Fact]

@@ -27,6 +27,13 @@ public class WeatherTests {
 		Assert.Contains("Fog", Active());
 		Play.Type("UpArrow", "wait 0.5");
 		Assert.Equal(new[] { "Fog" }, Active());
+
+		// Rain that ends while the player stands still finishes once its particles are gone.
+		Weather.ProcessColor(Scene.RainBlue, map.GetMeshObject().transform);
+		Play.Type("wait 0.5");
+		Weather.ProcessColor(Color.grey, map.GetMeshObject().transform);
+		Play.Type("wait 1");
+		Assert.DoesNotContain("Rain", Active());
 	}
 
 	[Fact]
@@ -77,6 +84,12 @@ public class WeatherTests {
 		Assert.Equal(map.GetTileAt(0, 0).position, hills.transform.position);
 		Mesh mesh = hills.GetComponent<MeshFilter>().mesh;
 		Assert.Equal(2 * hills.granularity * (map.mapWidth - 1) * map.mapHeight, mesh.vertexCount);
+		// Held still, the first row's raised vertices climb the curve evenly, across tile edges too.
+		hills.updateRate = 0;
+		Play.Type("wait 0.1");
+		Vector3[] vertices = mesh.vertices;
+		for (int i = 3; i < 2 * hills.granularity * (map.mapWidth - 1); i += 2)
+			Assert.True(Mathf.Abs(vertices[i].y - vertices[i - 2].y) < 0.06f);
 		Assert.Equal(1f, hills.colorMapping[0].ColorSetAlpha());
 		Assert.Equal(0f, hills.colorMapping[5].ColorSetAlpha());
 	}
@@ -91,6 +104,8 @@ public class WeatherTests {
 		PlatformOptimizer.GetInstance().SetToQuality(PlatformOptimizer.QualityLevel.Low);
 		Assert.Equal("Bark Low", bark.sharedMaterial.name);
 		Assert.Same(map.lowQuality_material, map.material);
+		Assert.Same(map.material, map.GetMeshObject().GetComponent<MeshRenderer>().sharedMaterial);
+		Assert.Same(map.GetGroundTexture(), map.material.mainTexture);
 		Assert.Equal(LightShadows.None, sun.shadows);
 		PlatformOptimizer.GetInstance().SetToQuality(PlatformOptimizer.QualityLevel.Medium);
 		Assert.Equal("Bark Medium", bark.sharedMaterial.name);
@@ -125,9 +140,9 @@ public class WeatherTests {
 		sheet.frameCount = 8;
 		sheet.offsetRate = new Vector2(0.25f, 0.25f);
 		sprite.SetActive(true);
-		Assert.Equal(new Vector2(0f, 1f), sheet.targetMaterial.mainTextureOffset);
+		Assert.Equal(new Vector2(0f, 0.75f), sheet.targetMaterial.mainTextureOffset);
 		Play.Type("wait 0.51");
-		Assert.Equal(new Vector2(0.25f, 0.75f), sheet.targetMaterial.mainTextureOffset);
+		Assert.Equal(new Vector2(0.25f, 0.5f), sheet.targetMaterial.mainTextureOffset);
 		Play.Type("wait 0.3");
 		Assert.Equal(Vector2.zero, sheet.targetMaterial.mainTextureScale);
 	}

@@ -54,6 +54,7 @@ public class WorldTests {
 		extra.colorableComponents = new Renderer[] { extra.gameObject.AddComponent<MeshRenderer>() };
 		extra.colorableComponents[0].sharedMaterial = new Material();
 		tree.additionalColorable = new[] { extra };
+		extra.gameObject.AddComponent<UnwrappableObject>().colorableEntity = extra;
 		tree.ColorObject(new[] { Color.red }, false, true);
 		Assert.Equal(Color.cyan, tree.GetObjectColor());
 		Assert.Equal(Color.cyan, extra.colorableComponents[0].material.color);
@@ -181,6 +182,10 @@ public class WorldTests {
 		GameTile critter = map.GetRandomGameTile(typeof(Critter));
 		Assert.False(map.CanMoveTo(critter.x, critter.y, Play.Player));
 		Assert.True(Math.Abs(critter.x - free.x) <= 2 && Math.Abs(critter.y - free.y) <= 2);
+		critter.RemoveObjectFromWorld();
+		map.SpawnCritterAt(0, 0);
+		critter = map.GetRandomGameTile(typeof(Critter));
+		Assert.True(critter.x <= 1 && critter.y <= 1);
 
 		Assert.False(map.CovenantHasBeenMade() || map.HasDecryptedHistory());
 		PlayerStatistics.GetInstance().SetValue(map.COVENANT_KEY, 1f);
