@@ -1557,12 +1557,14 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
             world_x = 0;
             world_y = 0;
             Debug.Log("Could not initialize game map from: " + saveString);
+            SetCurrentFocalPoint(world_x, world_y);
             return;
         }
         if (!int.TryParse(saveData[1], out world_y)) {
             world_x = 0;
             world_y = 0;
             Debug.Log("Could not initialize game map from: " + saveString);
+            SetCurrentFocalPoint(world_x, world_y);
             return;
         }
         if (saveData.Length == 6) {

@@ -2,8 +2,9 @@
  * Camera image effect that pixelates each frame. It copies the rendered image into a texture in
  * CPU memory, fills each block of x_interval by y_interval pixels with the colour of that block's
  * bottom-left pixel, uploads the result and blits it to the output. The block size is worked out
- * once, on the first frame, from the source width and newWidth. GetAverageColor, GetDominantColor
- * and RationaliseColor are other ways to pick a block's colour.
+ * on the first frame, and again whenever the source size changes, from the source width and
+ * newWidth. GetAverageColor, GetDominantColor and RationaliseColor are other ways to pick a
+ * block's colour.
  */
 using UnityEngine;
 
@@ -27,7 +28,7 @@ public class Pixelate : MonoBehaviour {
 	
 	void OnRenderImage(RenderTexture src, RenderTexture dest)
 	{
-		if(texture == null)
+		if(texture == null || texture.width != src.width || texture.height != src.height)
 		{
 			texture = new Texture2D(src.width, src.height, TextureFormat.ARGB32, false);
 			// For example, a 100 by 60 source with newWidth 12 gives square 8-pixel blocks, with
@@ -94,9 +95,8 @@ public class Pixelate : MonoBehaviour {
 			avg.y += colors[i].g;
 			avg.z += colors[i].b;
 		}
-		// Normalising gives the summed colour a length of one rather than taking the mean; for
-		// example, sums of (2, 2, 0) become about (0.71, 0.71, 0).
-		avg = avg.normalized;
+		// The mean of each channel; for example, sums of (2, 2, 0) over four pixels give (0.5, 0.5, 0).
+		avg = avg / colors.Length;
 		return new Color(avg.x, avg.y, avg.z);
 	}
 	
@@ -104,8 +104,9 @@ public class Pixelate : MonoBehaviour {
 	{
 		Color modeColor = colors[0];
 		// Colours are compared after rounding, so close shades count as one. Each shade is counted
-		// with a full pass, and the original pixel of the most frequent shade is returned.
-		Color currentColor = RationaliseColor(colors[0]);
+		// with a full pass, and the original pixel of the most frequent shade is returned. Clear
+		// matches no rounded shade, whose alpha is 1, so the first pixel's shade is counted too.
+		Color currentColor = Color.clear;
 		int modeVal = 0;
 		for(int i = 0; i < colors.Length; i++)
 		{

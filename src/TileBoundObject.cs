@@ -447,7 +447,7 @@ public abstract class TileBoundObject : VariableQualityObject, IDialogueRecipien
 	}
 
 	public virtual Color[] PreProcessColors(Color[] colors) {
-		Color[] modifiedColors = colors;
+		Color[] modifiedColors = (Color[])colors.Clone();
 
 		for (int i = 0; i < colorProcessors.Length && i < colors.Length; i++) {
 			modifiedColors[i] = colorProcessors[i].ProcessColor(colors[i]);
