@@ -145,11 +145,6 @@ public class GameController : MonoBehaviour {
 				AudioManager.GetInstance().EnableAudio();
 				break;
 			case GamePhase.Title:
-				Vector2 spot = WorldMap.GetInstance().yellowPoint;
-				spot = WorldMap.GetInstance().bluePoint;
-				spot = WorldMap.GetInstance().redPoint;
-				spot = WorldMap.GetInstance().firePoint;
-			
 				TinyThingManager.GetInstance().FindAllTinyThings();
 				uiLayout.ShowTitle();
 				gameMap.ProcessTimeChange();
@@ -629,25 +624,21 @@ public class GameController : MonoBehaviour {
 	}
 	
 	public void TriggerFire(){
-		int soundType = 37;
+		int fireNodeID = 37;
 		AudioManager.GetInstance().PlaySoundEffect("Fire");
 		
-		Color col = GameMap.GetInstance().GetGameColorAt((int)player.game_x,(int)player.game_y);
+		Color col = GameMap.GetInstance().GetGameColorAt(player.game_x,player.game_y);
 		
-		WorldDictionary.DictionaryEntry entry = WorldDictionary.GetInstance().GetEntryFor(soundType);
+		WorldDictionary.DictionaryEntry entry = WorldDictionary.GetInstance().GetEntryFor(fireNodeID);
 		FloodFillNode flood = entry.tileObject as FloodFillNode;
-		FireNode pStarter = flood as FireNode;
 		col.a =1;
 		flood.floodColor = col;
 		 
-		 if(flood != null && flood.CanSpreadTo(gameMap.GetTileAt((int)player.game_x,(int)player.game_y),col)){
-			TileBoundObject placed = GameMap.GetInstance().AddSceneryAt((int)player.game_x,(int)player.game_y,soundType);
+		 if(flood != null && flood.CanSpreadTo(gameMap.GetTileAt(player.game_x,player.game_y),col)){
+			TileBoundObject placed = GameMap.GetInstance().AddSceneryAt(player.game_x,player.game_y,fireNodeID);
 			
-			FloodFillNode newPlate = placed as FloodFillNode;
-			int worldX;
-			int worldZ;
-			GameMap.GetInstance().MapToWorldCoordinates((int)player.game_x,(int)player.game_y,out worldX,out worldZ);
-			newPlate.InitializeFloodFillNode(col);
+			FloodFillNode placedNode = placed as FloodFillNode;
+			placedNode.InitializeFloodFillNode(col);
 		}
 		
 	
