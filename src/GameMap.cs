@@ -165,7 +165,6 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
     /// </summary>
     public void PlaceCamera() {
 
-        Vector3 localPosition = gameCamera.transform.localPosition;
         Vector3 forward = gameCamera.transform.forward;
         Vector3 position = gameCamera.transform.position;
 
@@ -263,9 +262,9 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
     //• BUG FIX Using coordinates instead of int indexing
     //**** END MODIFICATION
     public Color GetWorldColorAt(int x, int y) {
-        WorldNode nd = worldMap.GetNodeAt(x, y);
-        if (nd != null) {
-            return nd.color;
+        WorldNode node = worldMap.GetNodeAt(x, y);
+        if (node != null) {
+            return node.color;
         }
         return Color.white;
         
@@ -296,7 +295,7 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
 
         int world_x, world_y;
         MapToWorldCoordinates(x, y, out world_x, out world_y);
-        obj.AddToWorld(this, worldMap, sceneryID, (int)world_x, (int)world_y);
+        obj.AddToWorld(this, worldMap, sceneryID, world_x, world_y);
         tile.AddScenery(obj);
         return obj;
     }
@@ -350,10 +349,8 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
                         }
                         worldMap.SetNodeAt(world_x, world_y, node, true);
                         if (updateTexture) {
-                            int xIdx = xc;
-                            int yIdx = yc;
-                            xIdx = MapUtilities.WrapNumber(xIdx, groundTexture.width);
-                            yIdx = MapUtilities.WrapNumber(yIdx, groundTexture.height);
+                            int xIdx = MapUtilities.WrapNumber(xc, groundTexture.width);
+                            int yIdx = MapUtilities.WrapNumber(yc, groundTexture.height);
                             int true_idx = yIdx * groundTexture.width + xIdx;
                             newColors[true_idx] = newColor;
                         }
@@ -426,7 +423,7 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
             WorldMap.PickupScoreMappings mapping = worldMap.GetMappingForType(PickupType.World_Color);
             float percentagePainted = ColorTracker.Instance.GetTotalWorldColored();
             int pickupScore = (int)(worldMap.worldWidth * worldMap.worldHeight * percentagePainted);
-            mapping.SetScore((int)Math.Round((double)pickupScore));
+            mapping.SetScore(pickupScore);
         }
         if (updateTexture) {
             groundTexture.Apply();
@@ -486,7 +483,6 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
 
         TileBoundObject obj = WorldDictionary.GetInstance().GetObjectForID(objectID);
         int world_x, world_y;
-        PickupObject po = obj as PickupObject;
 
         MapToWorldCoordinates(targetTile.x, targetTile.y, out world_x, out world_y);
         //**** MODIFICATION
@@ -1005,7 +1001,7 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
                 MapToWorldCoordinates(x, y, out world_x, out world_y);
                 Color color = Color.white;
                 WorldNode node = null;
-                Vector2 coord = new Vector2((float)world_x, (float)world_y);
+                Vector2 coord = new Vector2(world_x, world_y);
 
                 if (!worldNodes.ContainsKey(coord)) {
                     node = worldMap.GetNodeAt(world_x, world_y);
@@ -1014,8 +1010,6 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
                 else {
                     node = worldNodes[coord];
                 }
-                coord.x = (float)world_x;
-                coord.y = (float)world_y;
                 color = node.color;
                 int true_idx = y * groundTexture.width + x;
                 newColors[true_idx] = color;
@@ -1033,11 +1027,10 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
                 GameTile gt = GetTileAt(x, y);
                 MapToWorldCoordinates(x, y, out world_x, out world_y);
 
-                WorldNode node = worldNodes[new Vector2((float)world_x, (float)world_y)];
+                WorldNode node = worldNodes[new Vector2(world_x, world_y)];
                 worldMap.BandaidNode(node);
 
                 ColorTracker.Instance.AddOnScreenColor(node.color);
-                node.color = node.color;
 
                 if (!gt.HasScenery(typeof(Plant)) && !gt.HasScenery(typeof(DiamondNode))) {
                     if (CanPlaceSceneryAt(node)) {
@@ -1046,8 +1039,7 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
                 }
 
                 if (node.HasSpawnableObject()) {
-                    TileBoundObject obj = null;
-                    obj = WorldDictionary.GetInstance().GetObjectForID(node.boundObjectIndex, x, y);
+                    TileBoundObject obj = WorldDictionary.GetInstance().GetObjectForID(node.boundObjectIndex, x, y);
                     if (obj != null) {
 
                         //**** MODIFICATION
@@ -1310,15 +1302,6 @@ public class GameMap : VariableQualityObject, IPathMap, ISaveable {
         Vector3 uLeft = map.GetItemAt(0, 0).position;
         uLeft.x -= halfTile;
         uLeft.z -= halfTile;
-        Vector3 lLeft = map.GetItemAt(0, map.height - 1).position;
-        lLeft.x -= halfTile;
-        lLeft.z += halfTile;
-        Vector3 uRight = map.GetItemAt(map.width - 1, 0).position;
-        uRight.x += halfTile;
-        uRight.z -= halfTile;
-        Vector3 lRight = map.GetItemAt(map.width - 1, map.height - 1).position;
-        lRight.x += halfTile;
-        lRight.z += halfTile;
 
         for (int x = 0; x < map.width; x++) {
             for (int y = 0; y < map.height; y++) {
