@@ -92,15 +92,12 @@ public class ProceduralScenery : WeatherEffect {
     {
         tileOffset = new Vector3(-0.5f * GameMap.GetInstance().tileSize, 0, 0.4f * GameMap.GetInstance().tileSize);
         procTransform.position = GameMap.GetInstance().GetTileAt(0, 0).position;
-        GameTile[,] tiles = GetRowHubs();
+        GameTile[,] tiles = GetTileRows();
 
         List<Vector3> vertices = new List<Vector3>();
         List<Vector2> uvs = new List<Vector2>();
         List<Vector3> normals = new List<Vector3>();
         List<int> triangles = new List<int>();
-
-        float width = 0.5f * GameMap.GetInstance().GetMapWidth() * GameMap.GetInstance().tileSize;
-        float height = 0.5f * GameMap.GetInstance().GetMapHeight() * GameMap.GetInstance().tileSize;
 
         //Fill out the vertices
         for (int y = 0; y < tiles.GetLength(0); y++)
@@ -125,19 +122,15 @@ public class ProceduralScenery : WeatherEffect {
 
                 float value = 0;
                 Vector3 pos = Vector3.zero;
-                Vector3 top = Vector3.zero;
                 List<int> colorIndices = new List<int>();
                 for (int i = 0; i < granularity; i++)
                 {
                     // granularity samples per segment; e.g. granularity 4 puts samples at 0, 0.25,
                     // 0.5 and 0.75 of the way to the next tile, leaving the endpoint to the next
                     // segment.
-                    value = (float)i / (float)granularity;
+                    value = (float)i / granularity;
                     pos = Vector3.Lerp(left, right, value) + tileOffset;
                     pos.y = 0;
-
-                    float height2 = GetHeightAt(x, value + rowOffset, minHeight, maxHeight,0);
-                    top = new Vector3(pos.x, pos.y + height2, pos.z) + tileOffset;
 
                     //create the first of the set of bottom vertices
                     vertices.Add(pos);
@@ -196,8 +189,6 @@ public class ProceduralScenery : WeatherEffect {
     {
         Vector3[] newVertices = mesh.vertices;
 
-
-        GameTile root = GameMap.GetInstance().GetTileAt(0,0);
 
         // Fraction of the current step the player has walked, used to slide the curve sideways
         // during a step.
@@ -258,7 +249,7 @@ public class ProceduralScenery : WeatherEffect {
     }
 
 
-    public GameTile[,] GetRowHubs()
+    public GameTile[,] GetTileRows()
     {
         // Indexed [row, column], the reverse of GetTileAt's (x, y) argument order.
         GameTile[,] tiles = new GameTile[GameMap.GetInstance().mapHeight, GameMap.GetInstance().mapWidth];
