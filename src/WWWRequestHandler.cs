@@ -93,7 +93,6 @@ public class WWWRequestHandler : MonoBehaviour {
 				Timeout();
 				return;
 			}
-			string filteredText = www.text;
 			// For example, a LOAD reply "0`abc" splits into "0" and "abc", so onCompleted receives
 			// "abc"; a reply of "0" alone fails because the data part is missing.
 			string[] requestResponse = www.text.Split(responseDelimiter);
@@ -114,9 +113,7 @@ public class WWWRequestHandler : MonoBehaviour {
 							Fail();
 							return;
 						}
-						string encryptedData = requestResponse[1];
-						string res = encryptedData;
-						Complete(res);
+						Complete(requestResponse[1]);
 					}
 					
 					else if(requestType == SAVE)
@@ -233,8 +230,8 @@ public class WWWRequestHandler : MonoBehaviour {
 			}
 			// Four random bytes read as an unsigned int, then taken modulo 1000, give a number
 			// from 0 to 999, stored as a string.
-			int num = (int)(System.BitConverter.ToUInt32(randomBytes, 0) % 1000);
-			PlayerPrefs.SetString(secret_key, "" + num);
+			int secret = (int)(System.BitConverter.ToUInt32(randomBytes, 0) % 1000);
+			PlayerPrefs.SetString(secret_key, "" + secret);
 			PlayerPrefs.Save();
 		}
 		return PlayerPrefs.GetString(secret_key);
@@ -247,8 +244,7 @@ public class WWWRequestHandler : MonoBehaviour {
 			requests[i].Update(Time.deltaTime);
 			if(requests[i].IsComplete())
 			{
-				WWWRequest r = requests[i];
-				r.Finish();
+				requests[i].Finish();
 				// Lowering i after RemoveAt keeps the element that moved into slot i from being
 				// skipped.
 				requests.RemoveAt(i);
