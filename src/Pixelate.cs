@@ -59,18 +59,15 @@ public class Pixelate : MonoBehaviour {
 			{
 				int w = x_interval;
 				int h = y_interval;
-				bool adjusted = false;
 				// In the example above, the block that starts at column 96 is cut to 4 pixels
 				// wide.
 				if(i == texture.width - x_overshoot)
 				{
 					w = x_overshoot;
-					adjusted = true;
 				}
 				if(j == texture.height - y_overshoot)
 				{
 					h = y_overshoot;
-					adjusted = true;
 				}
 				colors = new Color[w * h];
 				// Blocks never overlap, so filling earlier blocks does not change the pixel read
