@@ -46,10 +46,10 @@ public class FogWeather : WeatherEffect {
 
         for (int x = 0; x < groundTexture.width; x++)
         {
-            float sampleX = (float)x / (float)groundTexture.width;
+            float sampleX = (float)x / groundTexture.width;
             for (int y = 0; y < groundTexture.height; y++)
             {
-                float sampleY = (float)y / (float)groundTexture.height;
+                float sampleY = (float)y / groundTexture.height;
 
                 fogTexture.SetPixel(x, y, GetFogColorAt(sampleX, sampleY));
 
@@ -64,8 +64,7 @@ public class FogWeather : WeatherEffect {
         // Scaling by 33 spreads many noise cells across the texture; the sample becomes the alpha
         // of a fixed grey.
         float sample = Mathf.PerlinNoise(x * 33, y*33);
-        float value = 1-sample;
-        return new Color(0.75f,0.75f,0.75f,sample) { a = sample };
+        return new Color(0.75f,0.75f,0.75f,sample);
     }
 
     public override void UpdateEffect(float deltaTime)
