@@ -40,7 +40,7 @@ public class GameController : MonoBehaviour {
 		Vector3 bottomLeft = gameMap.gameCamera.ScreenToWorldPoint(new Vector3(0,0,depth));
 		Vector3 topRight = gameMap.gameCamera.ScreenToWorldPoint(new Vector3(Screen.width,Screen.height,depth));
 		float width = Mathf.Abs(topRight.x - bottomLeft.x);
-		float height = ((float)Screen.height/(float)Screen.width) * width;
+		float height = ((float)Screen.height/Screen.width) * width;
 		skyPlane.transform.localScale = new Vector3(width,height,1);
 	}
 	
